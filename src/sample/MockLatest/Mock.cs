@@ -1,0 +1,50 @@
+using System;
+using WireMock.Server;
+using WireMock.Settings;
+
+namespace MockLatest
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            try
+            {
+                Mock.Start();
+            }
+            catch(Exception e)
+            {
+                Console.WriteLine(e.Message);
+                throw e;
+            }
+        }
+    }
+
+    public static class Mock
+    {
+        public static void Start()
+        {
+            string url = "http://localhost:1111/";
+            FluentMockServer server = FluentMockServer.Start(new FluentMockServerSettings
+            {
+                Urls = new[] { url },
+                StartAdminInterface = true,
+                ReadStaticMappings=true,
+
+                ProxyAndRecordSettings = new ProxyAndRecordSettings()
+                {
+                    Url = "http://www.retailer.example/en-us/",
+                    SaveMapping = true,
+                }
+            });
+
+            Console.WriteLine(string.Format("Started the server with {0}", url));
+            Console.WriteLine("Press any key to stop the server");
+            Console.ReadKey();
+            server.Stop();
+            Console.WriteLine("Displaying all requests");
+            Console.WriteLine("Press any key to stop the server");
+            Console.ReadKey();
+        }
+    }
+}
