@@ -25,7 +25,7 @@ namespace MockLatest
         public static void Start()
         {
             string url = "http://localhost:1111/";
-            FluentMockServer server = FluentMockServer.Start(new FluentMockServerSettings
+            WireMockServer server = WireMockServer.Start(new WireMockServerSettings
             {
                 Urls = new[] { url },
                 StartAdminInterface = true,
