@@ -33,7 +33,7 @@ namespace MockLatest
 
                 ProxyAndRecordSettings = new ProxyAndRecordSettings()
                 {
-                    Url = "http://www.retailer.example/en-us/",
+                    Url = Environment.GetEnvironmentVariable("PROXY_URL") ?? "http://www.retailer.example/en-us/",
                     SaveMapping = true,
                 }
             });
