@@ -43,6 +43,10 @@ namespace MockLatest
             Console.ReadKey();
             server.Stop();
             Console.WriteLine("Displaying all requests");
+            foreach (var entry in server.LogEntries)
+            {
+                Console.WriteLine("{0} {1} {2}", entry.RequestMessage.Method, entry.RequestMessage.Url, entry.ResponseMessage.StatusCode);
+            }
             Console.WriteLine("Press any key to stop the server");
             Console.ReadKey();
         }
