@@ -38,7 +38,7 @@ namespace MockLatest
                 }
             });
 
-            Console.WriteLine(string.Format("Started the server with {0}", url));
+            Console.WriteLine("Started the server with {0}", url);
             Console.WriteLine("Press any key to stop the server");
             Console.ReadKey();
             server.Stop();
